@@ -1,4 +1,4 @@
-using CarromUtility;
+using static Carrom.CarromUtility;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1933,6 +1933,10 @@ namespace Carrom
             {
                 SetRoomProperties(CarromUtility.QUEEN_OWNER, id);
             }
+            else
+            {
+                localGameData.QueenOwner = id;
+            }
         }
 
         [PunRPC]

@@ -1,0 +1,39 @@
+// Part of the stand-in for the Unity engine: the TextMesh Pro text and input field (namespace TMPro).
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public class TMP_Text : Graphic
+    {
+        string _text = "";
+        public virtual string text { get => _text; set => _text = value ?? ""; }
+    }
+
+    public class TextMeshProUGUI : TMP_Text { }
+
+    public class TMP_InputField : Selectable
+    {
+        public class OnChangeEvent : UnityEvent<string> { }
+        public class SubmitEvent : UnityEvent<string> { }
+        string _text = "";
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public int characterLimit { get; set; }
+        public TMP_Text textComponent { get; set; }
+        public string text
+        {
+            get => _text;
+            set
+            {
+                string v = value ?? "";
+                if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
+                if (v == _text) return;
+                _text = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+        public void SetTextWithoutNotify(string value) => _text = value ?? "";
+    }
+}
