@@ -38,7 +38,6 @@ namespace UnityEngine
         }
 
         public void Stop() => _playing = false;
-        public void Pause() => _playing = false;
 
         internal override void EngineEnable() { if (playOnAwake && !Object.IsNull(clip)) Play(); }
         internal override void EngineDisable() => _playing = false;

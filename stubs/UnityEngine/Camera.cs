@@ -4,13 +4,9 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public Color backgroundColor { get; set; } = Color.black;
         public float aspect => Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         public static Camera main
         {
@@ -45,7 +41,5 @@ namespace UnityEngine
             return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
         }
 
-        public Vector3 ScreenToViewportPoint(Vector3 s) => new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
-        public Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
     }
 }

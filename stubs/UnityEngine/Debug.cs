@@ -8,11 +8,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Engine.Log(message);
-        public static void Log(object message, Object context) => Engine.Log(message);
         public static void LogWarning(object message) => Engine.Log(message);
-        public static void LogWarning(object message, Object context) => Engine.Log(message);
         public static void LogError(object message) => Engine.Log(message);
-        public static void LogError(object message, Object context) => Engine.Log(message);
         public static void LogException(Exception exception) => Engine.LogException(exception);
     }
 
@@ -32,9 +29,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => key == KeyCode.Mouse0 && Engine.s_mouseDown;
         public static bool GetKeyUp(KeyCode key) => key == KeyCode.Mouse0 && Engine.s_mouseUp;
         public static bool GetKey(KeyCode key) => key == KeyCode.Mouse0 && Engine.s_mouseHeld;
-        public static bool GetMouseButtonDown(int button) => button == 0 && Engine.s_mouseDown;
-        public static bool GetMouseButtonUp(int button) => button == 0 && Engine.s_mouseUp;
-        public static bool GetMouseButton(int button) => button == 0 && Engine.s_mouseHeld;
     }
 
     public static class Random
@@ -74,7 +68,6 @@ namespace UnityEngine
         internal static NetworkReachability? s_reachability;
         public static string version => "1.0";
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying => true;
         public static NetworkReachability internetReachability
         {
             get => s_reachability ?? NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -91,7 +84,6 @@ namespace UnityEngine
     public static class Resources
     {
         public static T Load<T>(string path) where T : Object => Engine.LoadResource(path) as T;
-        public static Object Load(string path) => Engine.LoadResource(path);
     }
 
     public static class Handheld
@@ -100,7 +92,6 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
@@ -109,8 +100,6 @@ namespace UnityEngine
     public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {

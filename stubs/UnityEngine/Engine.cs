@@ -9,9 +9,7 @@ namespace UnityEngine
 {
     internal sealed class SceneData
     {
-        static int s_next;
         internal readonly string name;
-        internal readonly int handle = ++s_next;
         internal bool loaded = true;
         internal SceneData(string name) { this.name = name; }
     }
@@ -524,7 +522,6 @@ namespace UnityEngine
                 s_pendingUnloads.RemoveAt(0);
                 UnloadNow(sd);
                 op.isDone = true;
-                op.progress = 1f;
             }
             ProcessDestroys();
         }
@@ -538,6 +535,5 @@ namespace UnityEngine
                 if (!go._destroyed && go.transform._parent == null && go._scene == sd) DestroyNow(go);
         }
 
-        internal static SceneData FindLoaded(string name) => s_loaded.Find(s => s.name == name);
     }
 }

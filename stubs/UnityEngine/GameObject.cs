@@ -49,7 +49,6 @@ namespace UnityEngine
                 return true;
             }
         }
-        public UnityEngine.SceneManagement.Scene scene => new UnityEngine.SceneManagement.Scene(SceneOf);
         internal SceneData SceneOf => _transform.root._gameObject._scene;
 
         public void SetActive(bool value)
@@ -93,7 +92,6 @@ namespace UnityEngine
             foreach (Component c in _components) if (type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>()
         {
             var list = new List<T>();

@@ -1,6 +1,4 @@
 // Part of the stand-in for the Unity engine: renderers, materials, sprites, textures, animators, curves.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Material : Object
@@ -19,8 +17,6 @@ namespace UnityEngine
             get => _material ?? (_material = new Material { name = name + " (Instance)" });
             set => _material = value;
         }
-        public Material sharedMaterial { get => material; set => material = value; }
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
 
     public class MeshRenderer : Renderer { }
@@ -29,8 +25,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class Texture : Object
@@ -56,14 +50,8 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, object> _params = new Dictionary<string, object>();
         public string lastTrigger { get; private set; }
-        public void SetTrigger(string name) { lastTrigger = name; _params[name] = true; }
-        public void ResetTrigger(string name) { _params.Remove(name); if (lastTrigger == name) lastTrigger = null; }
-        public void SetBool(string name, bool value) => _params[name] = value;
-        public bool GetBool(string name) => _params.TryGetValue(name, out object v) && v is bool b && b;
-        public void SetFloat(string name, float value) => _params[name] = value;
-        public void SetInteger(string name, int value) => _params[name] = value;
+        public void SetTrigger(string name) => lastTrigger = name;
     }
 
     public struct Keyframe
@@ -76,9 +64,6 @@ namespace UnityEngine
     {
         public Keyframe[] keys { get; set; }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-        public int length => keys.Length;
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => Linear(t0, v0, t1, v1);
         public float Evaluate(float time)
         {
             if (keys.Length == 0) return 0f;

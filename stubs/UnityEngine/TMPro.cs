@@ -16,24 +16,18 @@ namespace TMPro
     public class TMP_InputField : Selectable
     {
         public class OnChangeEvent : UnityEvent<string> { }
-        public class SubmitEvent : UnityEvent<string> { }
         string _text = "";
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public int characterLimit { get; set; }
-        public TMP_Text textComponent { get; set; }
         public string text
         {
             get => _text;
             set
             {
                 string v = value ?? "";
-                if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
                 if (v == _text) return;
                 _text = v;
                 onValueChanged.Invoke(v);
             }
         }
-        public void SetTextWithoutNotify(string value) => _text = value ?? "";
     }
 }

@@ -1,10 +1,9 @@
 // Part of the stand-in for the Unity engine: Transform tree and RectTransform.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
@@ -18,8 +17,6 @@ namespace UnityEngine
         public Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
         public int childCount => _children.Count;
         public Transform GetChild(int index) => _children[index];
-        public int GetSiblingIndex() => _parent != null ? _parent._children.IndexOf(this) : 0;
-        public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -75,8 +72,6 @@ namespace UnityEngine
             v = Quaternion.Inverse(_localRotation) * (v - _localPosition);
             return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
     }
 
     public sealed class RectTransform : Transform

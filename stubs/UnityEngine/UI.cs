@@ -17,7 +17,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) { if (call != null) _listeners.Add(call); }
         public void RemoveListener(UnityAction call) => _listeners.Remove(call);
         public void RemoveAllListeners() => _listeners.Clear();
-        public int listenerCount => _listeners.Count;
         public void Invoke()
         {
             foreach (UnityAction a in _listeners.ToArray())
@@ -31,7 +30,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) { if (call != null) _listeners.Add(call); }
         public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
         public void RemoveAllListeners() => _listeners.Clear();
-        public int listenerCount => _listeners.Count;
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> a in _listeners.ToArray())
@@ -52,16 +50,10 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get; set; }
     }
 
-    public class BaseEventData
+    public class PointerEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public PointerEventData(EventSystem eventSystem) { }
         public Vector2 delta { get; set; }
-        public Vector2 position { get; set; }
     }
 }
 
@@ -82,15 +74,13 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public class Image : Graphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public Sprite sprite { get; set; }
         public Type type { get; set; }
+        public Sprite sprite { get; set; }
         public float fillAmount { get => _fill; set => _fill = Mathf.Clamp01(value); }
         float _fill = 1f;
     }
@@ -116,8 +106,6 @@ namespace UnityEngine.UI
         public float maxValue { get => _max; set { _max = value; Set(_value, true); } }
         public bool wholeNumbers { get => _whole; set { _whole = value; Set(_value, true); } }
         public float value { get => _value; set => Set(value, true); }
-        public float normalizedValue => Mathf.Approximately(_min, _max) ? 0f : Mathf.InverseLerp(_min, _max, _value);
-        public void SetValueWithoutNotify(float v) => Set(v, false);
 
         void Set(float v, bool notify)
         {

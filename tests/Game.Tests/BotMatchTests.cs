@@ -1,0 +1,29 @@
+using Carrom;
+using UnityEngine;
+using Xunit;
+
+public class BotMatchTests
+{
+    [Fact]
+    public void BotPlaysItsTurnAndHandsItBack()
+    {
+        Play play = new Play().Do("click PlayComputer", "wait 5.5", "press 0 -1.385", "move 0 -2.1", "release", "wait 4");
+        Assert.Equal(Play.Manager.RemotePlayerID, Play.Manager.CurrentPlayerTurn);
+        Striker bot = Play.Manager.Striker2.GetComponent<Striker>();
+        Assert.False(bot.StrikerShot);
+
+        // The person can't shoot the bot's striker.
+        play.Do("press 0 1.385", "move 0 2", "release");
+        Assert.Equal(Vector3.zero, bot._Rigidbody.velocity);
+
+        float waited = 0f;
+        for (; waited < 5f && bot._Rigidbody.velocity == Vector3.zero; waited += Session.FrameTime)
+            play.Session.Step();
+        Assert.True(waited < 5f);
+        Assert.NotEqual(0f, bot.transform.eulerAngles.z);
+
+        play.Do("wait 8");
+        Assert.Equal(Play.Manager.LocalPlayerID, Play.Manager.CurrentPlayerTurn);
+        Assert.Contains("piece Striker1 0 -1.39", play.Screen);
+    }
+}
