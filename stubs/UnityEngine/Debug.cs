@@ -21,7 +21,7 @@ namespace UnityEngine
         public static int frameCount => Engine.s_frame;
     }
 
-    public enum KeyCode { None = 0, Space = 32, Escape = 27, Return = 13, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325 }
+    public enum KeyCode { None = 0, Mouse0 = 323 }
 
     public static class Input
     {
