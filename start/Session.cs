@@ -150,6 +150,9 @@ public class Session
     public static string Screen()
     {
         StringBuilder screen = new StringBuilder();
+        // The second online player looks at the board from the other side.
+        if (CarromManager.Instance && CarromManager.Instance.CarromCamera.transform.eulerAngles.z != 0f)
+            screen.AppendLine("board turned " + Format(CarromManager.Instance.CarromCamera.transform.eulerAngles.z));
         foreach (Component component in Visible<Component>())
         {
             string name = component.name;

@@ -112,6 +112,13 @@ public sealed class Online : IDisposable
             return screen;
         }
 
+        /// <summary>Waits for the main menu with the connection made.</summary>
+        public Program Connected()
+        {
+            Shows("^(?![\\s\\S]*Connecting to server)[\\s\\S]*button PlayOnline");
+            return this;
+        }
+
         public string Value(string screen, string name)
         {
             return Regex.Match(screen, name + ": (.*)").Groups[1].Value;

@@ -7,22 +7,23 @@ public class OnlineMatchTests
     {
         using Online online = new Online();
         Online.Program first = online.Game(), second = online.Game();
-        first.Shows("button PlayOnline");
+        first.Connected();
         first.Do("click PlayOnline");
         first.Shows("text PlayerName1: User");
         first.Shows("text PlayerName2: Searching...");
         first.Shows("button LeaveSearch");
         first.Do("click LeaveSearch").Shows("button PlayLocal");
         first.Do("click PlayOnline").Shows("button LeaveSearch");
-        second.Shows("button PlayOnline");
+        second.Connected();
         second.Do("click PlayOnline");
 
         string waiting = second.Shows("text PlayerName2: User");
         Assert.DoesNotContain("LeaveSearch", waiting);
         string firstName = second.Value(waiting, "PlayerName2"), secondName = second.Value(waiting, "PlayerName1");
         first.Shows("text PlayerName2: " + secondName);
-        first.Shows("text LocalPlayerName: " + firstName);
+        Assert.DoesNotContain("board turned", first.Shows("text LocalPlayerName: " + firstName));
         second.Shows("text LocalPlayerName: " + secondName);
+        second.Shows("board turned 180");
         Assert.True(online.Server.WaitFor(secondName + " joined", 1));
 
         first.Shows("fill LocalTurnTimer 0\\.9", 10);
@@ -41,10 +42,10 @@ public class OnlineMatchTests
     {
         using Online online = new Online();
         Online.Program host = online.Game(), guest = online.Game();
-        host.Shows("button CreateLobby");
+        host.Connected();
         host.Do("type LobbyCode TABLE7", "click CreateLobby");
         host.Shows("text FriendsHeader: Play with Friends");
-        guest.Shows("button JoinLobby");
+        guest.Connected();
 
         guest.Do("type LobbyCode TABLE8", "click JoinLobby");
         guest.Shows("text PopupText: There was an error joining the game lobby.");
@@ -65,8 +66,8 @@ public class OnlineMatchTests
     {
         using Online online = new Online();
         Online.Program leaver = online.Game(), stayer = online.Game();
-        leaver.Shows("button PlayOnline");
-        stayer.Shows("button PlayOnline");
+        leaver.Connected();
+        stayer.Connected();
         leaver.Do("click PlayOnline");
         leaver.Shows("button LeaveSearch");
         stayer.Do("click PlayOnline");
