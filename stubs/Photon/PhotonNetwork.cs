@@ -31,7 +31,6 @@ namespace Photon.Pun
         public static string GameVersion { get; set; } = "";
         public static Player LocalPlayer { get; private set; } = NewLocalPlayer();
         public static bool IsConnected => connected;
-        public static bool IsConnectedAndReady => connected;
         public static bool InRoom => room != null;
         public static Room CurrentRoom => room;
         public static bool IsMasterClient => room != null && room.MasterClientId == LocalPlayer.ActorNumber;
@@ -55,7 +54,7 @@ namespace Photon.Pun
             instantiated = 0;
         }
 
-        static Player NewLocalPlayer() => new Player("") { IsLocal = true };
+        static Player NewLocalPlayer() => new Player("");
 
         static void ClearSession()
         {
@@ -204,7 +203,7 @@ namespace Photon.Pun
             PhotonView view = go.AddComponent<PhotonView>();
             view.ViewID = Math.Max(LocalPlayer.ActorNumber, 1) * 1000 + (++instantiated);
             if (room != null) owners[view.ViewID] = LocalPlayer.ActorNumber;
-            var info = new PhotonMessageInfo(LocalPlayer, view);
+            var info = new PhotonMessageInfo();
             foreach (IPunInstantiateMagicCallback cb in go.GetComponents<IPunInstantiateMagicCallback>()) cb.OnPhotonInstantiate(info);
             return go;
         }
@@ -236,7 +235,7 @@ namespace Photon.Pun
         }
 
         static Player PlayerOf(int actor) =>
-            room != null && room.Players.TryGetValue(actor, out Player p) ? p : new Player(actor, "", "", false);
+            room != null && room.Players.TryGetValue(actor, out Player p) ? p : new Player(actor, "", "");
 
         internal static void RequestOwnership(PhotonView view)
         {
@@ -256,7 +255,7 @@ namespace Photon.Pun
             bool others = target == RpcTarget.Others || target == RpcTarget.OthersBuffered;
             if (room == null || conn == null)
             {
-                if (!others) ExecuteRpc(view, method, args, LocalPlayer);   // not in a room: only this client
+                if (!others) ExecuteRpc(view, method, args);   // not in a room: only this client
                 return;
             }
             EnsureMono();
@@ -267,13 +266,13 @@ namespace Photon.Pun
                 byte[] blob = Codec.Encode(args);
                 conn.Send(Wire.Frame(Op.Rpc, w => { w.Write(view.ViewID); w.Write(toMaster); w.Write(method); Wire.WriteBlob(w, blob); }));
             }
-            if (runHere) ExecuteRpc(view, method, args, LocalPlayer);
+            if (runHere) ExecuteRpc(view, method, args);
         }
 
         /// <summary>Runs the [PunRPC] method of that name (any access) on every component of the view's object that has one.</summary>
-        static void ExecuteRpc(PhotonView view, string method, object[] args, Player sender)
+        static void ExecuteRpc(PhotonView view, string method, object[] args)
         {
-            var info = new PhotonMessageInfo(sender, view);
+            var info = new PhotonMessageInfo();
             bool found = false;
             foreach (MonoBehaviour mb in view.gameObject.GetComponents<MonoBehaviour>())
             {
@@ -389,7 +388,7 @@ namespace Photon.Pun
                     {
                         int actor = r.ReadInt32();
                         string nick = r.ReadString(), userId = r.ReadString();
-                        rm.Players[actor] = actor == me ? LocalPlayer : new Player(actor, nick, userId, false);
+                        rm.Players[actor] = actor == me ? LocalPlayer : new Player(actor, nick, userId);
                     }
                     owners.Clear();
                     for (int i = r.ReadInt32(); i > 0; i--) owners[r.ReadInt32()] = r.ReadInt32();
@@ -414,7 +413,7 @@ namespace Photon.Pun
 
                 case Op.PlayerEntered:
                 {
-                    var p = new Player(r.ReadInt32(), r.ReadString(), r.ReadString(), false);
+                    var p = new Player(r.ReadInt32(), r.ReadString(), r.ReadString());
                     if (room == null) break;
                     room.Players[p.ActorNumber] = p;
                     Each<IInRoomCallbacks>(t => t.OnPlayerEnteredRoom(p));
@@ -459,21 +458,22 @@ namespace Photon.Pun
 
                 case Op.Rpc:
                 {
-                    int sender = r.ReadInt32(), viewId = r.ReadInt32();
+                    r.ReadInt32(); // sender
+                    int viewId = r.ReadInt32();
                     string method = r.ReadString();
                     var args = (object[])Codec.Decode(Wire.ReadBlob(r));
                     if (room == null) break;
                     PhotonView view = FindView(viewId);
                     if (view == null) Debug.Log($"Photon: RPC {method} for view {viewId} ignored: no such view here.");
-                    else ExecuteRpc(view, method, args, PlayerOf(sender));
+                    else ExecuteRpc(view, method, args);
                     break;
                 }
 
                 case Op.Serialize:
                 {
-                    int sender = r.ReadInt32();
+                    r.ReadInt32(); // sender
                     byte[] blob = Wire.ReadBlob(r);
-                    if (room != null) ReadSerialization(blob, PlayerOf(sender));
+                    if (room != null) ReadSerialization(blob);
                     break;
                 }
 
@@ -506,7 +506,7 @@ namespace Photon.Pun
                 try
                 {
                     var stream = new PhotonStream(true, null);
-                    var info = new PhotonMessageInfo(LocalPlayer, view);
+                    var info = new PhotonMessageInfo();
                     foreach (IPunObservable o in observed) o.OnPhotonSerializeView(stream, info);
                     byte[] values = Codec.Encode(stream.Data.ToArray());
                     w.Write(view.ViewID);
@@ -528,7 +528,7 @@ namespace Photon.Pun
             conn.Send(Wire.Frame(Op.Serialize, f => Wire.WriteBlob(f, blob.ToArray())));
         }
 
-        static void ReadSerialization(byte[] blob, Player sender)
+        static void ReadSerialization(byte[] blob)
         {
             var r = new BinaryReader(new MemoryStream(blob));
             for (int n = r.ReadInt32(); n > 0; n--)
@@ -538,7 +538,7 @@ namespace Photon.Pun
                 PhotonView view = FindView(viewId);
                 if (view == null || IsViewMine(viewId)) continue;
                 var stream = new PhotonStream(false, new List<object>(values));
-                var info = new PhotonMessageInfo(sender, view);
+                var info = new PhotonMessageInfo();
                 foreach (IPunObservable o in view.Observed())
                     Safe(() => o.OnPhotonSerializeView(stream, info));
             }

@@ -7,21 +7,13 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 namespace Photon.Pun
 {
-    public enum RpcTarget { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+    public enum RpcTarget { All, Others, MasterClient, OthersBuffered }
 
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class PunRPCAttribute : Attribute { }
 
     public struct PhotonMessageInfo
     {
-        public readonly Player Sender;
-        public readonly PhotonView photonView;
-
-        internal PhotonMessageInfo(Player sender, PhotonView view)
-        {
-            Sender = sender;
-            photonView = view;
-        }
     }
 
     public interface IPunObservable
@@ -54,8 +46,6 @@ namespace Photon.Pun
         }
 
         public bool IsWriting { get; }
-        public bool IsReading => !IsWriting;
-        public int Count => data.Count;
         internal List<object> Data => data;
 
         public void SendNext(object obj)
@@ -86,7 +76,6 @@ namespace Photon.Pun
         }
 
         public bool IsMine => PhotonNetwork.IsViewMine(viewId);
-        public Player Owner => PhotonNetwork.ViewOwner(viewId);
 
         public void RequestOwnership() => PhotonNetwork.RequestOwnership(this);
 

@@ -8,15 +8,10 @@ namespace Photon.Realtime
 {
     public enum DisconnectCause
     {
-        None,
         ExceptionOnConnect,
         Exception,
-        ServerTimeout,
-        ClientTimeout,
-        DisconnectByServerLogic,
         DisconnectByServerReasonUnknown,
         DisconnectByClientLogic,
-        ApplicationQuit,
     }
 
     public interface IConnectionCallbacks
@@ -52,9 +47,7 @@ namespace Photon.Realtime
         string nickName = "";
         public string NickName { get => nickName; set => nickName = value ?? ""; }
         public string UserId { get; internal set; }
-        public bool IsLocal { get; internal set; }
         public Hashtable CustomProperties { get; set; } = new Hashtable();
-        public bool IsMasterClient => PhotonNetwork.InRoom && PhotonNetwork.CurrentRoom.MasterClientId == ActorNumber;
 
         /// <summary>A player of no room (the one-device modes use two of them), with its own UserId.</summary>
         public Player(string nickName)
@@ -63,12 +56,11 @@ namespace Photon.Realtime
             UserId = "local-" + (++s_made) + "-" + Guid.NewGuid().ToString("N").Substring(0, 8);
         }
 
-        internal Player(int actorNumber, string nickName, string userId, bool isLocal)
+        internal Player(int actorNumber, string nickName, string userId)
         {
             ActorNumber = actorNumber;
             NickName = nickName;
             UserId = userId;
-            IsLocal = isLocal;
         }
 
         public override string ToString() => $"#{ActorNumber:00} '{NickName}'";

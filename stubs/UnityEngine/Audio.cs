@@ -6,18 +6,15 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
         AudioClip() { }
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
     }
 
     public sealed class AudioSource : Behaviour
     {
-        bool _playing;
-        double _endTime;
         public AudioClip clip { get; set; }
         float _volume = 1f;
         public float volume { get => _volume; set => _volume = Mathf.Clamp01(value); }
@@ -25,21 +22,17 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
         public bool mute { get; set; }
-        public bool isPlaying => _playing && !Object.IsNull(clip) && (loop || Engine.s_time < _endTime);
 
         public void Play()
         {
             if (Object.IsNull(clip) || !isActiveAndEnabled) return;
-            _playing = true;
-            _endTime = Engine.s_time + clip.length;
             if (mute || volume <= 0f) return;
             if (volume >= 1f) Engine.WriteLine("sound " + clip.name);
             else Engine.WriteLine("sound " + clip.name + " at " + volume.ToString("0.##", CultureInfo.InvariantCulture));
         }
 
-        public void Stop() => _playing = false;
+        public void Stop() { }
 
         internal override void EngineEnable() { if (playOnAwake && !Object.IsNull(clip)) Play(); }
-        internal override void EngineDisable() => _playing = false;
     }
 }

@@ -8,16 +8,6 @@ namespace UnityEngine
         public float farClipPlane { get; set; } = 1000f;
         public float aspect => Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
 
-        public static Camera main
-        {
-            get
-            {
-                foreach (Camera c in Engine.Find<Camera>(false))
-                    if (c._enabled && c.CompareTag("MainCamera")) return c;
-                return null;
-            }
-        }
-
         public Vector3 ViewportToWorldPoint(Vector3 v)
         {
             float h = orthographicSize * 2f, w = h * aspect;

@@ -1,5 +1,4 @@
 // Part of the stand-in for the Unity engine: Component, Behaviour, MonoBehaviour.
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -10,7 +9,6 @@ namespace UnityEngine
         internal bool _awoken;     // Awake delivered
         internal bool _live;       // OnEnable delivered without a matching OnDisable
         internal bool _started;
-        internal bool _building;   // created while a scene was being built and not yet woken
 
         public Component() { _gameObject = Engine.s_constructingFor; }
 
@@ -22,14 +20,7 @@ namespace UnityEngine
         public bool CompareTag(string t) => _gameObject.CompareTag(t);
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => _gameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive) => _gameObject.GetComponentInParent<T>(includeInactive);
 
         internal virtual bool IsEnabledSelf => true;
         // Engine-side hooks for the stand-in's own components (AudioSource, colliders...).
@@ -54,22 +45,15 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(this, routine);
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, routine);
         public void StopAllCoroutines() => Engine.StopAllCoroutines(this);
 
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
-        public void CancelInvoke() => Engine.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-        public bool IsInvoking() => Engine.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
+        public void CancelInvoke() => Engine.CancelInvoke(this);
 
         public static void print(object message) => Debug.Log(message);
     }
 
-    public class YieldInstruction { }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour _owner;
         internal IEnumerator _routine;
@@ -80,7 +64,7 @@ namespace UnityEngine
         internal Coroutine() { }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal float _seconds;
         public WaitForSeconds(float seconds) { _seconds = seconds; }

@@ -59,11 +59,6 @@ namespace UnityEngine
         public static void RegisterResource(string name, Object asset) => s_resources[name] = asset;
         internal static Object LoadResource(string name) => name != null && s_resources.TryGetValue(name, out Object o) && !Object.IsNull(o) ? o : null;
 
-        public static IEnumerable<Object> AllObjects
-        {
-            get { foreach (GameObject go in s_gameObjects.ToArray()) if (!go._destroyed) yield return go; }
-        }
-
         public static void PressMouse(Vector3 screenPosition) { s_mousePosition = screenPosition; s_mouseHeld = true; s_mouseDown = true; }
         public static void MoveMouse(Vector3 screenPosition) { s_mousePosition = screenPosition; }
         public static void ReleaseMouse() { if (s_mouseHeld) s_mouseUp = true; s_mouseHeld = false; }
@@ -326,18 +321,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine co)
-        {
-            if (co == null || co._owner != owner) return;
-            Finish(co);
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in s_coroutines.ToArray())
-                if (co._owner == owner && co._routine == routine) Finish(co);
-        }
-
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine co in s_coroutines.ToArray())
@@ -354,11 +337,8 @@ namespace UnityEngine
         internal static void AddInvoke(MonoBehaviour owner, string name, float delay) =>
             s_invokes.Add(new InvokeEntry { owner = owner, name = name, due = s_time + delay });
 
-        internal static void CancelInvoke(MonoBehaviour owner, string name) =>
-            s_invokes.RemoveAll(i => i.owner == owner && (name == null || i.name == name));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string name) =>
-            s_invokes.Exists(i => i.owner == owner && (name == null || i.name == name));
+        internal static void CancelInvoke(MonoBehaviour owner) =>
+            s_invokes.RemoveAll(i => i.owner == owner);
 
         static void RunInvokes()
         {

@@ -9,11 +9,9 @@ namespace UnityEngine
         internal readonly List<Component> _components = new List<Component>();
         internal bool _activeSelf = true;
         internal SceneData _scene;          // meaningful on root objects; children follow their root
-        internal bool _destroyQueued;
         string _tag = "Untagged";
         readonly Transform _transform;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
         public GameObject(string name, params Type[] components)
         {
@@ -34,9 +32,7 @@ namespace UnityEngine
         }
 
         public Transform transform => _transform;
-        public GameObject gameObject => this;
         public string tag { get => _tag; set => _tag = value ?? "Untagged"; }
-        public int layer { get; set; }
         public bool CompareTag(string t) => _tag == t;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy
@@ -87,66 +83,17 @@ namespace UnityEngine
             foreach (Component c in _components) if (c is T t) return t;
             return default;
         }
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in _components) if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
             foreach (Component c in _components) if (c is T t) list.Add(t);
             return list.ToArray();
         }
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            if (!includeInactive && !activeInHierarchy) return default;
-            T found = GetComponent<T>();
-            if (found != null) return found;
-            foreach (Transform ch in _transform._children)
-            {
-                found = ch._gameObject.GetComponentInChildren<T>(includeInactive);
-                if (found != null) return found;
-            }
-            return default;
-        }
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            AddInChildren(this, includeInactive, list);
-            return list.ToArray();
-        }
-        static void AddInChildren<T>(GameObject go, bool includeInactive, List<T> list)
-        {
-            if (!includeInactive && !go.activeInHierarchy) return;
-            foreach (Component c in go._components) if (c is T t) list.Add(t);
-            foreach (Transform ch in go._transform._children) AddInChildren(ch._gameObject, includeInactive, list);
-        }
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            for (Transform t = _transform; t != null; t = t._parent)
-            {
-                if (!includeInactive && !t._gameObject.activeInHierarchy) continue;
-                T found = t._gameObject.GetComponent<T>();
-                if (found != null) return found;
-            }
-            return default;
-        }
 
         public static GameObject Find(string name)
         {
             foreach (GameObject go in Engine.s_gameObjects)
                 if (!go._destroyed && go.activeInHierarchy && go.name == name) return go;
-            return null;
-        }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.s_gameObjects)
-                if (!go._destroyed && go.activeInHierarchy && go._tag == tag) return go;
             return null;
         }
 

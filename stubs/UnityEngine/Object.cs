@@ -1,5 +1,4 @@
 // Part of the stand-in for the Unity engine: the base Object with Unity's null semantics.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -34,12 +33,6 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t) => Engine.QueueDestroy(obj, t);
         public static void DontDestroyOnLoad(Object target) => Engine.DontDestroyOnLoad(target);
 
-        public static T FindObjectOfType<T>() where T : Object => FindObjectOfType<T>(false);
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object
-        {
-            foreach (T t in Engine.Find<T>(includeInactive)) return t;
-            return null;
-        }
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => new List<T>(Engine.Find<T>(includeInactive)).ToArray();
     }

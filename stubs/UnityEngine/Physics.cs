@@ -1,5 +1,4 @@
 // Part of the stand-in for the Unity engine: colliders, rigidbodies, casts and a plain physics step in the board's XY plane.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,7 +7,6 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
         public bool enabled { get; set; } = true;
-        public Rigidbody attachedRigidbody => GetComponent<Rigidbody>();
     }
 
     /// <summary>A disc of radius (world units, scale ignored) and thickness height along z.</summary>
@@ -43,10 +41,6 @@ namespace UnityEngine
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true; // kept, never used: the board is flat
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        /// <summary>Force mode Force: Δv = F·dt/mass at the next physics step.</summary>
-        public void AddForce(Vector3 force) => _force += force;
         public void AddRelativeForce(Vector3 force) => _force += transform.rotation * force;
     }
 
@@ -54,19 +48,13 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
-        public Rigidbody rigidbody => collider.GetComponent<Rigidbody>();
-        public Vector3 relativeVelocity { get; internal set; }
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.GetComponent<Rigidbody>() : null;
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
     }
 
     public static class Physics
@@ -192,7 +180,7 @@ namespace UnityEngine
             float h = dt / n;
             var contacts = new Dictionary<long, (Collider, Collider)>();
             var triggers = new Dictionary<long, (Collider, Collider)>();
-            var enters = new List<(Collider self, Collider other, Vector3 rel)>();
+            var enters = new List<(Collider self, Collider other)>();
 
             for (int step = 0; step < n; step++)
             {
@@ -222,8 +210,8 @@ namespace UnityEngine
                         Vector3 va = a.rb ? a.rb.velocity : Vector3.zero, vb = b.rb ? b.rb.velocity : Vector3.zero;
                         if (!contacts.ContainsKey(key) && !s_contacts.ContainsKey(key))
                         {
-                            enters.Add((a.col, b.col, va - vb));
-                            enters.Add((b.col, a.col, vb - va));
+                            enters.Add((a.col, b.col));
+                            enters.Add((b.col, a.col));
                         }
                         contacts[key] = (a.col, b.col);
 
@@ -245,8 +233,8 @@ namespace UnityEngine
             var before = s_triggers;
             s_triggers = triggers;
 
-            foreach (var (self, other, rel) in enters)
-                if (Alive(self) && other) self.gameObject.SendPhysicsMessage("OnCollisionEnter", new Collision { collider = other, relativeVelocity = rel });
+            foreach (var (self, other) in enters)
+                if (Alive(self) && other) self.gameObject.SendPhysicsMessage("OnCollisionEnter", new Collision { collider = other });
             foreach (var kv in triggers)
             {
                 string msg = before.ContainsKey(kv.Key) ? "OnTriggerStay" : "OnTriggerEnter";
@@ -287,8 +275,8 @@ namespace UnityEngine
                 if (!RayPrism(o - s.c, d, ax, ay, rr, hz, out float tIn, out float tOut)) continue;
                 if (tOut < 0f || tIn < 0f || tIn > maxDistance || tIn >= best) continue; // tIn < 0: overlapping at the start
                 best = tIn;
-                Vector3 at = o + d * tIn, p = Closest(s, at), nr = (at - p).normalized;
-                hit = new RaycastHit { collider = c, distance = tIn, point = p, normal = nr == Vector3.zero ? d * -1f : nr };
+                Vector3 at = o + d * tIn, p = Closest(s, at);
+                hit = new RaycastHit { collider = c, point = p };
             }
             return hit.collider != null;
         }

@@ -1,7 +1,7 @@
 // Part of the stand-in for the Unity engine: scenes and async operations.
 namespace UnityEngine
 {
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         public bool isDone { get; internal set; }
     }

@@ -13,7 +13,7 @@ namespace TMPro
 
     public class TextMeshProUGUI : TMP_Text { }
 
-    public class TMP_InputField : Selectable
+    public class TMP_InputField : MonoBehaviour
     {
         public class OnChangeEvent : UnityEvent<string> { }
         string _text = "";

@@ -40,7 +40,6 @@ namespace UnityEngine
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
         public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
-        public Quaternion localRotation { get => _localRotation; set => _localRotation = value.normalized; }
         public Vector3 localScale { get => _localScale; set => _localScale = value; }
         public Vector3 localEulerAngles { get => _localRotation.eulerAngles; set => _localRotation = Quaternion.Euler(value); }
 
@@ -56,10 +55,6 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => _parent != null ? Vector3.Scale(_parent.lossyScale, _localScale) : _localScale;
-
-        public Vector3 right { get => rotation * Vector3.right; }
-        public Vector3 up { get => rotation * Vector3.up; }
-        public Vector3 forward { get => rotation * Vector3.forward; }
 
         public Vector3 TransformPoint(Vector3 p)
         {

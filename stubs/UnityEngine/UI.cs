@@ -2,21 +2,16 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public abstract class UnityEventBase { }
-
-    public class UnityEvent : UnityEventBase
+    public class UnityEvent
     {
         readonly List<UnityAction> _listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { if (call != null) _listeners.Add(call); }
-        public void RemoveListener(UnityAction call) => _listeners.Remove(call);
-        public void RemoveAllListeners() => _listeners.Clear();
         public void Invoke()
         {
             foreach (UnityAction a in _listeners.ToArray())
@@ -24,12 +19,10 @@ namespace UnityEngine.Events
         }
     }
 
-    public class UnityEvent<T0> : UnityEventBase
+    public class UnityEvent<T0>
     {
         readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { if (call != null) _listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
-        public void RemoveAllListeners() => _listeners.Clear();
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> a in _listeners.ToArray())
@@ -40,12 +33,9 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-    public interface IEventSystemHandler { }
-    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IDragHandler { void OnDrag(PointerEventData eventData); }
 
-    public class UIBehaviour : MonoBehaviour { }
-
-    public class EventSystem : UIBehaviour
+    public class EventSystem : MonoBehaviour
     {
         public static EventSystem current { get; set; }
     }
@@ -64,39 +54,32 @@ namespace UnityEngine
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
 namespace UnityEngine.UI
 {
-    public class Graphic : UIBehaviour
+    public class Graphic : MonoBehaviour
     {
         public Color color { get; set; } = Color.white;
     }
 
     public class Image : Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum Type { Simple, Filled }
         public Type type { get; set; }
         public Sprite sprite { get; set; }
         public float fillAmount { get => _fill; set => _fill = Mathf.Clamp01(value); }
         float _fill = 1f;
     }
 
-    public class Selectable : UIBehaviour
-    {
-        public bool interactable { get; set; } = true;
-    }
-
-    public class Button : Selectable
+    public class Button : MonoBehaviour
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
     }
 
-    public class Slider : Selectable
+    public class Slider : MonoBehaviour
     {
         public class SliderEvent : UnityEvent<float> { }
         float _min, _max = 1f, _value;
