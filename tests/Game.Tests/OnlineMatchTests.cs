@@ -26,14 +26,20 @@ public class OnlineMatchTests
         second.Shows("board turned 180");
         Assert.True(online.Server.WaitFor(secondName + " joined", 1));
 
+        // A full-power break pockets White5 on this board; the pocketing player keeps the turn.
         first.Shows("fill LocalTurnTimer 0\\.9", 10);
-        first.Do("press 0 -1.385", "move 0 -2.1", "release");
-        string moved = second.Shows("fill LocalTurnTimer 0\\.9", 15);
-        Assert.DoesNotContain("piece Queen 0 0\n", moved);
-        Assert.Contains("piece Striker2 0 1.39", moved);
+        first.Do("press 0 -1.385", "move 0 -2.385", "release");
+        string pocketed = second.Shows("text RemotePlayerScore: 1", 15);
+        Assert.DoesNotContain("piece White5", pocketed);
+        Assert.DoesNotContain("piece Queen 0 0\n", pocketed);
+        first.Shows("text LocalPlayerScore: 1");
+        first.Shows("fill LocalTurnTimer 0\\.9", 10);
+
+        first.Do("press 0 -1.385", "move 0 -1.085", "release");
+        second.Shows("fill LocalTurnTimer 0\\.9", 15);
         first.Shows("fill RemoteTurnTimer 0\\.9");
 
-        second.Do("drag Player1Slider 100", "press -0.53 1.385", "move -0.33 2.185", "release");
+        second.Do("drag Player1Slider 100", "press -0.53 1.385", "move -0.53 1.085", "release");
         first.Shows("fill LocalTurnTimer 0\\.9", 15);
     }
 
