@@ -252,21 +252,16 @@ namespace Photon.Pun
 
         internal static void SendRpc(PhotonView view, string method, RpcTarget target, object[] args)
         {
-            bool others = target == RpcTarget.Others || target == RpcTarget.OthersBuffered;
+            bool others = target == RpcTarget.Others;
             if (room == null || conn == null)
             {
                 if (!others) ExecuteRpc(view, method, args);   // not in a room: only this client
                 return;
             }
             EnsureMono();
-            bool toMaster = target == RpcTarget.MasterClient;
-            bool runHere = !others && (!toMaster || IsMasterClient);
-            if (!toMaster || !IsMasterClient)
-            {
-                byte[] blob = Codec.Encode(args);
-                conn.Send(Wire.Frame(Op.Rpc, w => { w.Write(view.ViewID); w.Write(toMaster); w.Write(method); Wire.WriteBlob(w, blob); }));
-            }
-            if (runHere) ExecuteRpc(view, method, args);
+            byte[] blob = Codec.Encode(args);
+            conn.Send(Wire.Frame(Op.Rpc, w => { w.Write(view.ViewID); w.Write(method); Wire.WriteBlob(w, blob); }));
+            if (!others) ExecuteRpc(view, method, args);
         }
 
         /// <summary>Runs the [PunRPC] method of that name (any access) on every component of the view's object that has one.</summary>

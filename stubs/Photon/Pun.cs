@@ -7,7 +7,7 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 namespace Photon.Pun
 {
-    public enum RpcTarget { All, Others, MasterClient, OthersBuffered }
+    public enum RpcTarget { All, Others }
 
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class PunRPCAttribute : Attribute { }

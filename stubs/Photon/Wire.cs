@@ -25,7 +25,7 @@ namespace PhotonWire
         Props,          // s->c: sender actor, props (to everyone in the room, the sender too)
         SetFlags,       // c->s: open, visible
         Flags,          // s->c: open, visible
-        Rpc,            // c->s: viewId, toMaster, method, args blob;  s->c: sender, viewId, method, args blob
+        Rpc,            // c->s: viewId, method, args blob;  s->c: sender, viewId, method, args blob
         Serialize,      // c->s: blob;  s->c: sender, blob
         Own,            // c->s: viewId;  s->c: viewId, actor
     }

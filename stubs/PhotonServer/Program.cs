@@ -181,14 +181,12 @@ namespace PhotonServer
                 case Op.Rpc:
                 {
                     int viewId = r.ReadInt32();
-                    bool toMaster = r.ReadBoolean();
                     string method = r.ReadString();
                     byte[] args = Wire.ReadBlob(r);
                     Room room = c.Room;
                     if (room == null) break;
                     byte[] frame = Wire.Frame(Op.Rpc, w => { w.Write(c.Actor); w.Write(viewId); w.Write(method); Wire.WriteBlob(w, args); });
-                    if (toMaster) { if (room.Master != c.Actor) room.Players[room.Master].Send(frame); }
-                    else ToOthers(c, frame);
+                    ToOthers(c, frame);
                     break;
                 }
 
