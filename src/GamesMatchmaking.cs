@@ -24,11 +24,10 @@ public class GamesMatchmaking : MonoBehaviour
 
     public static void SearchOnlineGame(int MaxPlayers)
     {
-        // Unlike CreateNewLobby, this branch only shows the popup and does not return, so the
-        // search still goes ahead.
         if (!PhotonNetwork.IsConnected)
         {
             PopupsHandler.Instance.ShowPopup("There was an error connecting to the internet.\n Please try again later.");
+            return;
         }
 
         // Random.Range with ints excludes the upper bound, so names run from User10000 to
@@ -43,6 +42,7 @@ public class GamesMatchmaking : MonoBehaviour
         if (!PhotonNetwork.IsConnected)
         {
             PopupsHandler.Instance.ShowPopup("There was an error connecting to the internet.\n Please try again later.");
+            return;
         }
 
         PhotonNetwork.NickName = "User" + UnityEngine.Random.Range(10000, 99999).ToString();
@@ -51,8 +51,7 @@ public class GamesMatchmaking : MonoBehaviour
     }
 
     /// <summary>
-    /// Creates a private room named by LobbyCode; this is the only entry point that stops when
-    /// offline.
+    /// Creates a private room named by LobbyCode.
     /// </summary>
     public static void CreateNewLobby(int MaxPlayers,string LobbyCode)
     {
