@@ -22,7 +22,9 @@ public class BotMatchTests
         Assert.True(waited < 5f);
         Assert.NotEqual(0f, bot.transform.eulerAngles.z);
 
-        play.Do("wait 8");
+        // Each own piece it pockets gives the bot another shot, as the rule says.
+        for (waited = 0f; waited < 60f && Play.Manager.CurrentPlayerTurn != Play.Manager.LocalPlayerID; waited += Session.FrameTime)
+            play.Session.Step();
         Assert.Equal(Play.Manager.LocalPlayerID, Play.Manager.CurrentPlayerTurn);
         Assert.Contains("piece Striker1 0 -1.39", play.Screen);
     }
