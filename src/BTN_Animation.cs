@@ -7,7 +7,6 @@ public class BTN_Animation : MonoBehaviour
 {
     public void button_Click()
     {
-        // Guards against a missing SoundsManager; button_Click2 has no such guard.
         if(SoundsManager.Instance)
             SoundsManager.Instance.PlaySound(SoundsManager.AppSounds.ButtonClick);
         GetComponent<Animator>().SetTrigger("Click");
@@ -16,7 +15,8 @@ public class BTN_Animation : MonoBehaviour
 
     public void button_Click2()
     {
-        SoundsManager.Instance.PlaySound(SoundsManager.AppSounds.ButtonClick);
+        if(SoundsManager.Instance)
+            SoundsManager.Instance.PlaySound(SoundsManager.AppSounds.ButtonClick);
         GetComponent<Animator>().SetTrigger("Click_2");
 
     }

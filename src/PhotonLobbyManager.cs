@@ -336,11 +336,12 @@ public class PhotonLobbyManager : MonoBehaviourPunCallbacks
         Global_MaxPlayers = MaxPlayers;
         // The second argument, 0, is the expected max player count; 0 matches any, so the
         // maxPlayers property filter does the matching.
-        PhotonNetwork.JoinRandomRoom(GetRoomFilters(MaxPlayers), 0);
+        if (PhotonNetwork.JoinRandomRoom(GetRoomFilters(MaxPlayers), 0))
+        {
+            WaitingPanelManager.Instance.SetupPanels(MaxPlayers, gameType);
 
-        WaitingPanelManager.Instance.SetupPanels(MaxPlayers, gameType);
-
-        ToggleWaitingForPlayersPopup(true);
+            ToggleWaitingForPlayersPopup(true);
+        }
     }
     /// <summary>
     /// Creates a public room with the same filter properties, so later random searches with the

@@ -173,6 +173,9 @@ public class Session
                 case Image image when image.type == Image.Type.Filled:
                     screen.AppendLine("fill " + name + " " + Format(image.fillAmount));
                     break;
+                case Striker striker when striker.PowerIndicator.gameObject.activeInHierarchy:
+                    screen.AppendLine("power " + name + " " + Format(striker.PowerIndicator.localScale.x));
+                    break;
                 case StrikerPositionHandler handler:
                     screen.AppendLine("drag " + name + " " + Format(handler.GetComponent<RectTransform>().anchoredPosition.x));
                     break;

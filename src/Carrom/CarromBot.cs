@@ -123,11 +123,12 @@ namespace Carrom
             Vector3 pos1 = puck.transform.position;
             Vector3 pos2 = corner.transform.position;
 
-            // Casts a box both toward the corner and away from it along the same line. A hit from
-            // either cast counts as blocked.
+            // Casts a box both toward the corner and away from it along the same line. A piece hit
+            // by either cast counts as blocked; the striker, walls and pockets do not.
             Physics.BoxCast(pos1, Vector3.one * .2f, -(pos1 - pos2).normalized * 10, out hit);
             Physics.BoxCast(pos1, Vector3.one * .2f, (pos1 - pos2).normalized * 10, out hit2);
-            if (hit.transform != null || hit2.transform != null)
+            if ((hit.transform != null && hit.transform.GetComponent<Pucks>() != null && hit.transform.GetComponent<Striker>() == null) ||
+                (hit2.transform != null && hit2.transform.GetComponent<Pucks>() != null && hit2.transform.GetComponent<Striker>() == null))
                 return true;
             return false;
         }

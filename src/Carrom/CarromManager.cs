@@ -2013,7 +2013,7 @@ namespace Carrom
             SoundsManager.Instance.StartBackgroundSound();
             ResetCameras();
             var AO = SceneManager.UnloadSceneAsync("SCENE_CARROM");
-            yield return AO.isDone;
+            yield return AO;
         }
 
         private void ResetCameras()

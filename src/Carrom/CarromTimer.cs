@@ -25,7 +25,7 @@ namespace Carrom
             Instance = this;
         }
 
-        public float TimerDelay =>TimerDelay;
+        public float TimerDelay =>StartDelayWait;
 
         public DateTime GameStartTime { get; private set; }
 

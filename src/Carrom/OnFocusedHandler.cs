@@ -40,7 +40,7 @@ namespace Carrom
 
                 // With only one player left there is no one to answer the timer request, so sync
                 // is skipped.
-                if (PhotonNetwork.CurrentRoom.PlayerCount == 1)
+                if (PhotonNetwork.CurrentRoom != null && PhotonNetwork.CurrentRoom.PlayerCount == 1)
                     return;
 
                 if (CarromManager.Instance.GameState == CarromManager.E_GameState.GameCompleted)

@@ -294,7 +294,7 @@ namespace Carrom
             _Rigidbody.velocity = Vector3.zero;
             _Rigidbody.angularVelocity = Vector3.zero;
 
-            PowerIndicator.gameObject.SetActive(false);
+            PowerIndicator.gameObject.SetActive(true);
             StrikerClicked = true;
         }
         public void OnEndDrag()

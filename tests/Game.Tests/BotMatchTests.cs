@@ -28,4 +28,17 @@ public class BotMatchTests
         Assert.Equal(Play.Manager.LocalPlayerID, Play.Manager.CurrentPlayerTurn);
         Assert.Contains("piece Striker1 0 -1.39", play.Screen);
     }
+
+    [Fact]
+    public void BotStrikesAPieceWithAClearLineToAPocket()
+    {
+        Play play = new Play().Do("click PlayComputer", "wait 5.5");
+        GameObject piece = Play.Piece("Black1");
+        piece.transform.position = new Vector3(-2f, -1f, 0f);
+        play.Do("press 0 -1.385", "move 0 -1.085", "release");
+
+        for (float waited = 0f; waited < 15f && piece.GetComponent<Rigidbody>().velocity == Vector3.zero; waited += Session.FrameTime)
+            play.Session.Step();
+        Assert.InRange(Vector3.Distance(Play.Manager.Striker2.transform.position, piece.transform.position), 0f, 0.4f);
+    }
 }

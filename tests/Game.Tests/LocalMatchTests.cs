@@ -24,7 +24,9 @@ public class LocalMatchTests
         Play play = Play.Local();
         Vector3 queen = Play.Piece("Queen").transform.position;
 
-        play.Do("press 0 -1.385", "move 0 -2.1", "release", "wait 6");
+        play.Do("press 0 -1.385", "move 0 -2.1");
+        Assert.Contains("power Striker1 0.76", play.Screen);
+        play.Do("release", "wait 6");
 
         Assert.NotEqual(queen, Play.Piece("Queen").transform.position);
         foreach (Pucks piece in Play.Manager.PucksOnBoard)

@@ -62,9 +62,15 @@ public class OnlineMatchTests
         guest.Shows("text RemotePlayerName: User");
         Assert.True(online.Server.WaitFor("room TABLE7 created", 1));
 
+        host.Do("focus off");
         online.Server.Stop();
         host.Shows("text DisconnectText");
         guest.Shows("text DisconnectText");
+
+        // Back in the app with no room left: the resync finds no connection, without an error.
+        host.Do("focus on");
+        Assert.False(host.WaitFor("Exception", 2));
+        host.Shows("text DisconnectText");
     }
 
     [Fact]
