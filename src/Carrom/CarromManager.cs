@@ -484,11 +484,11 @@ namespace Carrom
                     if (PlayingOnline)
                     {
                         photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All,
-                            CarromUtility.CarromMessage12);
+                            CarromUtility.InvalidCoverTurnMessage);
                     }
                     else
                     {
-                        RPC_ShowFaderMessage(CarromUtility.CarromMessage12);
+                        RPC_ShowFaderMessage(CarromUtility.InvalidCoverTurnMessage);
                     }
 
                     LerpLocalPuckToCenter();
@@ -518,11 +518,11 @@ namespace Carrom
                     if (PlayingOnline)
                     {
                         photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All,
-                            CarromUtility.CarromMessage12);
+                            CarromUtility.InvalidCoverTurnMessage);
                     }
                     else
                     {
-                        RPC_ShowFaderMessage(CarromUtility.CarromMessage12);
+                        RPC_ShowFaderMessage(CarromUtility.InvalidCoverTurnMessage);
                     }
 
                     LerpLocalPuckToCenter();
@@ -546,11 +546,11 @@ namespace Carrom
                                 if (PlayingOnline)
                                 {
                                     photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All,
-                                        CarromUtility.CarromMessage12);
+                                        CarromUtility.InvalidCoverTurnMessage);
                                 }
                                 else
                                 {
-                                    RPC_ShowFaderMessage(CarromUtility.CarromMessage12);
+                                    RPC_ShowFaderMessage(CarromUtility.InvalidCoverTurnMessage);
                                 }
 
                                 LerpRemotePuckToCenter();
@@ -568,11 +568,11 @@ namespace Carrom
                             if (PlayingOnline)
                             {
                                 photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All,
-                                    CarromUtility.CarromMessage13);
+                                    CarromUtility.QueenNotPocketedMessage);
                             }
                             else
                             {
-                                RPC_ShowFaderMessage(CarromUtility.CarromMessage13);
+                                RPC_ShowFaderMessage(CarromUtility.QueenNotPocketedMessage);
                             }
 
                             LerpQueenToCentre();
@@ -582,11 +582,11 @@ namespace Carrom
                             if (PlayingOnline)
                             {
                                 photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All,
-                                    CarromUtility.CarromMessage14);
+                                    CarromUtility.QueenPocketedMessage);
                             }
                             else
                             {
-                                RPC_ShowFaderMessage(CarromUtility.CarromMessage14);
+                                RPC_ShowFaderMessage(CarromUtility.QueenPocketedMessage);
                             }
 
                             ValidQueenPocketed();
@@ -609,11 +609,11 @@ namespace Carrom
                                 if (PlayingOnline)
                                 {
                                     photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All,
-                                        CarromUtility.CarromMessage15);
+                                        CarromUtility.FoulMessage);
                                 }
                                 else
                                 {
-                                    RPC_ShowFaderMessage(CarromUtility.CarromMessage15);
+                                    RPC_ShowFaderMessage(CarromUtility.FoulMessage);
                                 }
 
                                 TurnAgain = false;
@@ -628,11 +628,11 @@ namespace Carrom
                                 if (PlayingOnline)
                                 {
                                     photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All,
-                                        CarromUtility.CarromMessage16);
+                                        CarromUtility.QueenWithoutPucksMessage);
                                 }
                                 else
                                 {
-                                    RPC_ShowFaderMessage(CarromUtility.CarromMessage16);
+                                    RPC_ShowFaderMessage(CarromUtility.QueenWithoutPucksMessage);
                                 }
 
                                 LerpQueenToCentre();
@@ -643,11 +643,11 @@ namespace Carrom
                                 if (PlayingOnline)
                                 {
                                     photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All,
-                                        CarromUtility.CarromMessage15);
+                                        CarromUtility.FoulMessage);
                                 }
                                 else
                                 {
-                                    RPC_ShowFaderMessage(CarromUtility.CarromMessage15);
+                                    RPC_ShowFaderMessage(CarromUtility.FoulMessage);
                                 }
 
                                 TurnAgain = false;
@@ -664,11 +664,11 @@ namespace Carrom
                                 if (PlayingOnline)
                                 {
                                     photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All,
-                                        CarromUtility.CarromMessage17);
+                                        CarromUtility.PocketCoverMessage);
                                 }
                                 else
                                 {
-                                    RPC_ShowFaderMessage(CarromUtility.CarromMessage17);
+                                    RPC_ShowFaderMessage(CarromUtility.PocketCoverMessage);
                                 }
 
                                 NeedCover = true;
@@ -688,11 +688,11 @@ namespace Carrom
                                 if (PlayingOnline)
                                 {
                                     photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All,
-                                        CarromUtility.CarromMessage17);
+                                        CarromUtility.PocketCoverMessage);
                                 }
                                 else
                                 {
-                                    RPC_ShowFaderMessage(CarromUtility.CarromMessage17);
+                                    RPC_ShowFaderMessage(CarromUtility.PocketCoverMessage);
                                 }
 
                                 NeedCover = true;
@@ -703,11 +703,11 @@ namespace Carrom
                                 if (PlayingOnline)
                                 {
                                     photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All,
-                                        CarromUtility.CarromMessage15);
+                                        CarromUtility.FoulMessage);
                                 }
                                 else
                                 {
-                                    RPC_ShowFaderMessage(CarromUtility.CarromMessage15);
+                                    RPC_ShowFaderMessage(CarromUtility.FoulMessage);
                                 }
 
                                 LerpQueenToCentre();
@@ -726,11 +726,11 @@ namespace Carrom
                             if (PlayingOnline)
                             {
                                 photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All,
-                                    CarromUtility.CarromMessage17);
+                                    CarromUtility.PocketCoverMessage);
                             }
                             else
                             {
-                                RPC_ShowFaderMessage(CarromUtility.CarromMessage17);
+                                RPC_ShowFaderMessage(CarromUtility.PocketCoverMessage);
                             }
 
                             NeedCover = true;
@@ -770,11 +770,11 @@ namespace Carrom
                                     if (PlayingOnline)
                                     {
                                         photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All,
-                                            CarromUtility.CarromMessage15);
+                                            CarromUtility.FoulMessage);
                                     }
                                     else
                                     {
-                                        RPC_ShowFaderMessage(CarromUtility.CarromMessage15);
+                                        RPC_ShowFaderMessage(CarromUtility.FoulMessage);
                                     }
 
                                     LerpRemotePuckToCenter();
@@ -804,11 +804,11 @@ namespace Carrom
                             if (PlayingOnline)
                             {
                                 photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All,
-                                    CarromUtility.CarromMessage15);
+                                    CarromUtility.FoulMessage);
                             }
                             else
                             {
-                                RPC_ShowFaderMessage(CarromUtility.CarromMessage15);
+                                RPC_ShowFaderMessage(CarromUtility.FoulMessage);
                             }
 
                             LerpLocalPuckToCenter();
@@ -1160,12 +1160,12 @@ namespace Carrom
             VibrateDevice();
             if (PlayingOnline)
             {
-                photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All, CarromUtility.CarromMessage14);
+                photonView.RPC("RPC_ShowFaderMessage", RpcTarget.All, CarromUtility.QueenPocketedMessage);
                 photonView.RPC("RPC_SetQueenOwner", RpcTarget.All, CurrentPlayerTurn);
             }
             else
             {
-                RPC_ShowFaderMessage(CarromUtility.CarromMessage14);
+                RPC_ShowFaderMessage(CarromUtility.QueenPocketedMessage);
                 RPC_SetQueenOwner(CurrentPlayerTurn);
             }
 
@@ -1539,11 +1539,11 @@ namespace Carrom
             TimeCompleted = true;
             if (GameState == E_GameState.WaitingForTurn)
             {
-                CarromUtility.Instance.ShowPersistentMessage(CarromUtility.CarromMessage1);
+                CarromUtility.Instance.ShowPersistentMessage(CarromUtility.TimeCompletedWaitingMessage);
             }
             else if (GameState == E_GameState.PlayerTurn)
             {
-                CarromUtility.Instance.ShowFaderMessage(CarromUtility.CarromMessage2);
+                CarromUtility.Instance.ShowFaderMessage(CarromUtility.TimeCompletedLastTurnMessage);
             }
         }
         #endregion

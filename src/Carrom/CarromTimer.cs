@@ -68,7 +68,7 @@ namespace Carrom
             // zero.
             if (TurnTimeReminging <= -1 && !PauseTimer)
             {
-                CarromUtility.Instance.ShowFaderMessage(CarromUtility.CarromMessage3);
+                CarromUtility.Instance.ShowFaderMessage(CarromUtility.SkippedTurnMessage);
                 CarromManager.Instance.OnTurnSkipped();
                 // Only the player whose turn it was resets their own striker; the other side just
                 // shows the message.
@@ -79,7 +79,7 @@ namespace Carrom
             }
             else if (TurnTimeReminging <= -1 && PauseTimer)
             {
-                CarromUtility.Instance.ShowFaderMessage(CarromUtility.CarromMessage4);
+                CarromUtility.Instance.ShowFaderMessage(CarromUtility.WaitingForOtherPlayerMessage);
             }
         }
 

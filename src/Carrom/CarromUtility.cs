@@ -30,26 +30,25 @@ namespace Carrom
         public Sprite WhitePuckSprite, BlackPuckSprite;
 
         /// <summary>
-        /// Message strings are static and shared by name; callers refer to them by their numbered
-        /// field, so renaming breaks callers.
+        /// Messages shown to the players, shared by every caller.
         /// </summary>
-        public static string CarromMessage1 = "Time Completed. Waiting for other players.";
-        public static string CarromMessage2 = "Time Completed. Play your last turn.";
-        public static string CarromMessage3 = "Skipped Turn";
-        public static string CarromMessage4 = "Waiting for other player";
-        public static string CarromMessage5 = "Select a bet amount first!";
-        public static string CarromMessage6 = "Not enough wallet balance to place bounty!";
-        public static string CarromMessage7 = "A bounty has been placed!";
-        public static string CarromMessage8 = "Bounty has successfully been claimed.";
-        public static string CarromMessage9 = "Bounty has been cleared.";
-        public static string CarromMessage10 = "Bounty Ending this turn.";
-        public static string CarromMessage11 = "Target has survived the bounty.";
-        public static string CarromMessage12 = "Invalid Cover Turn";
-        public static string CarromMessage13 = "Queen was not pocketed.";
-        public static string CarromMessage14 = "Queen was pocketed.";
-        public static string CarromMessage15 = "FOUL!";
-        public static string CarromMessage16 = "Cannot pocket queen without pocketing any pucks.";
-        public static string CarromMessage17 = "Pocket a cover to secure the queen.";
+        public static string TimeCompletedWaitingMessage = "Time Completed. Waiting for other players.";
+        public static string TimeCompletedLastTurnMessage = "Time Completed. Play your last turn.";
+        public static string SkippedTurnMessage = "Skipped Turn";
+        public static string WaitingForOtherPlayerMessage = "Waiting for other player";
+        public static string SelectBetAmountMessage = "Select a bet amount first!";
+        public static string LowWalletBalanceMessage = "Not enough wallet balance to place bounty!";
+        public static string BountyPlacedMessage = "A bounty has been placed!";
+        public static string BountyClaimedMessage = "Bounty has successfully been claimed.";
+        public static string BountyClearedMessage = "Bounty has been cleared.";
+        public static string BountyEndingMessage = "Bounty Ending this turn.";
+        public static string BountySurvivedMessage = "Target has survived the bounty.";
+        public static string InvalidCoverTurnMessage = "Invalid Cover Turn";
+        public static string QueenNotPocketedMessage = "Queen was not pocketed.";
+        public static string QueenPocketedMessage = "Queen was pocketed.";
+        public static string FoulMessage = "FOUL!";
+        public static string QueenWithoutPucksMessage = "Cannot pocket queen without pocketing any pucks.";
+        public static string PocketCoverMessage = "Pocket a cover to secure the queen.";
 
         public static CarromUtility Instance;
         private void Awake()
