@@ -454,14 +454,14 @@ namespace Carrom
             //CALLED BY LOCAL PLAYER
             if ((PlayingOnline && CurrentPlayerTurn == LocalPlayerID) || (!PlayingOnline))
             {
-                int plocal = LocalPucksPocketedThisTurn();
-                int pRem = RemotePucksPocketedThisTurn();
-                int lLocal = LocalPucksOnBoard();
-                int lRem = RemotePucksOnBoard();
-                bool QueenPocked = WasQueenPocketed();
-                bool StrikerPocked = WasStrikerPocketed();
-                bool queenExistsonBoard = QueenExistsOnBoard();
-                if (plocal == lLocal && !queenExistsonBoard && NeedCover)
+                int LocalPocketed = LocalPucksPocketedThisTurn();
+                int RemotePocketed = RemotePucksPocketedThisTurn();
+                int LocalOnBoard = LocalPucksOnBoard();
+                int RemoteOnBoard = RemotePucksOnBoard();
+                bool QueenPocketed = WasQueenPocketed();
+                bool StrikerPocketed = WasStrikerPocketed();
+                bool QueenOnBoard = QueenExistsOnBoard();
+                if (LocalPocketed == LocalOnBoard && !QueenOnBoard && NeedCover)
                 {
                     if (PlayingOnline)
                     {
@@ -479,7 +479,7 @@ namespace Carrom
                         }
                     }
                 }
-                else if (plocal == lLocal && queenExistsonBoard)
+                else if (LocalPocketed == LocalOnBoard && QueenOnBoard)
                 {
                     if (PlayingOnline)
                     {
@@ -495,7 +495,7 @@ namespace Carrom
                     LerpLocalPuckToCenter();
                     UpdateTurn(false);
                 }
-                else if (pRem == lRem && !queenExistsonBoard && !NeedCover)
+                else if (RemotePocketed == RemoteOnBoard && !QueenOnBoard && !NeedCover)
                 {
                     if (PlayingOnline)
                     {
@@ -513,7 +513,7 @@ namespace Carrom
                         }
                     }
                 }
-                else if (pRem == lRem && queenExistsonBoard)
+                else if (RemotePocketed == RemoteOnBoard && QueenOnBoard)
                 {
                     if (PlayingOnline)
                     {
@@ -533,9 +533,9 @@ namespace Carrom
                 {
                     if (NeedCover)
                     {
-                        if (pRem == lRem)
+                        if (RemotePocketed == RemoteOnBoard)
                         {
-                            if (plocal == lLocal && !StrikerPocked)
+                            if (LocalPocketed == LocalOnBoard && !StrikerPocketed)
                             {
                                 ValidQueenPocketed();
                                 LocalPlayerWon();
@@ -558,12 +558,12 @@ namespace Carrom
                                 LerpQueenToCentre();
                             }
                         }
-                        else if (plocal > 0 && !StrikerPocked)
+                        else if (LocalPocketed > 0 && !StrikerPocketed)
                         {
                             ValidQueenPocketed();
                             TurnAgain = true;
                         }
-                        else if (plocal == 0 || StrikerPocked)
+                        else if (LocalPocketed == 0 || StrikerPocketed)
                         {
                             if (PlayingOnline)
                             {
@@ -577,7 +577,7 @@ namespace Carrom
 
                             LerpQueenToCentre();
                         }
-                        else if (plocal > 0)
+                        else if (LocalPocketed > 0)
                         {
                             if (PlayingOnline)
                             {
@@ -594,11 +594,11 @@ namespace Carrom
 
                         NeedCover = false;
                     }
-                    else if (QueenPocked)
+                    else if (QueenPocketed)
                     {
-                        if (pRem > 0 && pRem == lRem)
+                        if (RemotePocketed > 0 && RemotePocketed == RemoteOnBoard)
                         {
-                            if (plocal == lLocal && !StrikerPocked)
+                            if (LocalPocketed == LocalOnBoard && !StrikerPocketed)
                             {
                                 ValidQueenPocketed();
                                 LocalPlayerWon();
@@ -621,9 +621,9 @@ namespace Carrom
                                 NeedCover = false;
                             }
                         }
-                        else if (lLocal == MaxPlayerPucks)
+                        else if (LocalOnBoard == MaxPlayerPucks)
                         {
-                            if (plocal == 0)
+                            if (LocalPocketed == 0)
                             {
                                 if (PlayingOnline)
                                 {
@@ -638,7 +638,7 @@ namespace Carrom
                                 LerpQueenToCentre();
                                 TurnAgain = false;
                             }
-                            else if (StrikerPocked)
+                            else if (StrikerPocketed)
                             {
                                 if (PlayingOnline)
                                 {
@@ -654,12 +654,12 @@ namespace Carrom
                                 LerpQueenToCentre();
                                 NeedCover = false;
                             }
-                            else if (plocal > 1)
+                            else if (LocalPocketed > 1)
                             {
                                 ValidQueenPocketed();
                                 NeedCover = false;
                             }
-                            else if (plocal == 1)
+                            else if (LocalPocketed == 1)
                             {
                                 if (PlayingOnline)
                                 {
@@ -674,16 +674,16 @@ namespace Carrom
                                 NeedCover = true;
                                 TurnAgain = true;
                             }
-                            else if (!StrikerPocked)
+                            else if (!StrikerPocketed)
                             {
                                 ValidQueenPocketed();
                                 TurnAgain = true;
                                 NeedCover = false;
                             }
                         }
-                        else if (lLocal < MaxPlayerPucks)
+                        else if (LocalOnBoard < MaxPlayerPucks)
                         {
-                            if (plocal == 0 && !StrikerPocked)
+                            if (LocalPocketed == 0 && !StrikerPocketed)
                             {
                                 if (PlayingOnline)
                                 {
@@ -698,7 +698,7 @@ namespace Carrom
                                 NeedCover = true;
                                 TurnAgain = true;
                             }
-                            else if (StrikerPocked)
+                            else if (StrikerPocketed)
                             {
                                 if (PlayingOnline)
                                 {
@@ -720,7 +720,7 @@ namespace Carrom
                                 TurnAgain = true;
                             }
                         }
-                        else if (!StrikerPocked)
+                        else if (!StrikerPocketed)
                         {
                             //Normal
                             if (PlayingOnline)
@@ -737,14 +737,14 @@ namespace Carrom
                             TurnAgain = true;
                         }
                     }
-                    else if (pRem > 0)
+                    else if (RemotePocketed > 0)
                     {
-                        /* THIS IS THE STAGE WHEN REMOTE PLAYER HAS POCKED PUCKS*/
-                        if (plocal == 0)
+                        /* THIS IS THE STAGE WHEN REMOTE PLAYER HAS POCKETED PUCKS*/
+                        if (LocalPocketed == 0)
                         {
-                            if (pRem == lRem)
+                            if (RemotePocketed == RemoteOnBoard)
                             {
-                                if (!queenExistsonBoard)
+                                if (!QueenOnBoard)
                                 {
                                     if (PlayingOnline)
                                     {
@@ -789,17 +789,17 @@ namespace Carrom
                             TurnAgain = true;
                         }
 
-                        if (StrikerPocked)
+                        if (StrikerPocketed)
                         {
                             /*Whosoever it was, we assume it was the Local Player (Or the player whose turn it is)*/
                             LerpLocalPuckToCenter();
                             TurnAgain = false;
                         }
                     }
-                    else if (plocal > 0)
+                    else if (LocalPocketed > 0)
                     {
-                        /*THIS IS THE STAGE WHEN LOCAL PLAYER HAS POCKED PUCKS*/
-                        if (plocal == lLocal && queenExistsonBoard)
+                        /*THIS IS THE STAGE WHEN LOCAL PLAYER HAS POCKETED PUCKS*/
+                        if (LocalPocketed == LocalOnBoard && QueenOnBoard)
                         {
                             if (PlayingOnline)
                             {
@@ -814,7 +814,7 @@ namespace Carrom
                             LerpLocalPuckToCenter();
                             LerpLocalPuckToCenter();
                         }
-                        else if (lLocal == plocal && !StrikerPocked && !queenExistsonBoard)
+                        else if (LocalOnBoard == LocalPocketed && !StrikerPocketed && !QueenOnBoard)
                         {
                             if (PlayingOnline)
                             {
@@ -838,20 +838,20 @@ namespace Carrom
                         TurnAgain = true;
                     }
 
-                    if (StrikerPocked)
+                    if (StrikerPocketed)
                     {
                         LerpLocalPuckToCenter();
-                        if (plocal > 0)
+                        if (LocalPocketed > 0)
                         {
                             LerpLocalPuckToCenter();
                         }
 
-                        if (QueenPocked)
+                        if (QueenPocketed)
                         {
                             LerpQueenToCentre();
                         }
 
-                        if (!QueenPocked && NeedCover)
+                        if (!QueenPocketed && NeedCover)
                         {
                             LerpQueenToCentre();
                         }
@@ -868,13 +868,13 @@ namespace Carrom
                         RPC_LerpPocketedPucks();
                     }
 
-                    if (StrikerPocked)
+                    if (StrikerPocketed)
                     {
                         TurnAgain = false;
                     }
-                    else if (plocal == 0)
+                    else if (LocalPocketed == 0)
                     {
-                        if (QueenPocked && lLocal != MaxPlayerPucks)
+                        if (QueenPocketed && LocalOnBoard != MaxPlayerPucks)
                         {
                             TurnAgain = true;
                         }
@@ -883,9 +883,9 @@ namespace Carrom
                             TurnAgain = false;
                         }
                     }
-                    else if (plocal > 0)
+                    else if (LocalPocketed > 0)
                     {
-                        if (plocal == lLocal && queenExistsonBoard)
+                        if (LocalPocketed == LocalOnBoard && QueenOnBoard)
                         {
                             TurnAgain = false;
                         }
@@ -1206,9 +1206,9 @@ namespace Carrom
             int Score = 0;
             if (!PlayingOnline)
             {
-                foreach (var VARIABLE in Instance.FinishedPucks)
+                foreach (var puck in FinishedPucks)
                 {
-                    if (VARIABLE.PuckType == CarromUtility.E_Piece.WhitePuck)
+                    if (puck.PuckType == CarromUtility.E_Piece.WhitePuck)
                     {
                         Score++;
                     }
@@ -1228,9 +1228,9 @@ namespace Carrom
             int Score = 0;
             if (!PlayingOnline)
             {
-                foreach (var VARIABLE in Instance.FinishedPucks)
+                foreach (var puck in FinishedPucks)
                 {
-                    if (VARIABLE.PuckType == CarromUtility.E_Piece.BlackPuck)
+                    if (puck.PuckType == CarromUtility.E_Piece.BlackPuck)
                     {
                         Score++;
                     }
@@ -1511,24 +1511,24 @@ namespace Carrom
         private void SendPuckData()
         {
             string BoardString = "";
-            string FinishedSring = "";
+            string FinishedString = "";
             string PocketedString = "";
-            foreach (var VARIABLE in PucksOnBoard)
+            foreach (var puck in PucksOnBoard)
             {
-                BoardString += VARIABLE.Index + ":";
+                BoardString += puck.Index + ":";
             }
 
-            foreach (var VARIABLE in FinishedPucks)
+            foreach (var puck in FinishedPucks)
             {
-                FinishedSring += VARIABLE.Index + ":";
+                FinishedString += puck.Index + ":";
             }
 
-            foreach (var VARIABLE in PucksPocketedThisTurn)
+            foreach (var puck in PucksPocketedThisTurn)
             {
-                PocketedString += VARIABLE.Index + ":";
+                PocketedString += puck.Index + ":";
             }
 
-            photonView.RPC("RPC_OnRecievePuckData", RpcTarget.Others, BoardString, FinishedSring, PocketedString);
+            photonView.RPC("RPC_OnRecievePuckData", RpcTarget.Others, BoardString, FinishedString, PocketedString);
         }
         #endregion
         #region TimerHandler
@@ -1733,7 +1733,7 @@ namespace Carrom
                     OnPlayer2Turn();
                 }
 
-                SetGameState(CarromManager.E_GameState.PlayerTurn);
+                SetGameState(E_GameState.PlayerTurn);
             }
 
             foreach (Pucks puck in PucksOnBoard)
@@ -1762,20 +1762,20 @@ namespace Carrom
                 return;
             }
 
-            foreach (var VARIABLE in PucksPocketedThisTurn)
+            foreach (var puck in PucksPocketedThisTurn)
             {
-                PucksLerp.Instance.LerpPuck(VARIABLE.transform.position, VARIABLE.PuckType);
-                if (!FinishedPucks.Contains(VARIABLE))
+                PucksLerp.Instance.LerpPuck(puck.transform.position, puck.PuckType);
+                if (!FinishedPucks.Contains(puck))
                 {
-                    FinishedPucks.Add(VARIABLE);
+                    FinishedPucks.Add(puck);
                 }
 
-                if (PucksOnBoard.Contains(VARIABLE))
+                if (PucksOnBoard.Contains(puck))
                 {
-                    PucksOnBoard.Remove(VARIABLE);
+                    PucksOnBoard.Remove(puck);
                 }
 
-                VARIABLE.gameObject.SetActive(false);
+                puck.gameObject.SetActive(false);
             }
 
             CarromUI.Instance.UpdateScore();
@@ -1987,7 +1987,7 @@ namespace Carrom
 
         public override void OnDisconnected(DisconnectCause cause)
         {
-            if (CarromManager.PlayingOnline)
+            if (PlayingOnline)
             {
                 HandlePlayerNotConnectedToServers();
             }
@@ -2012,8 +2012,7 @@ namespace Carrom
             SoundsManager.Instance.DestroyAllSpawned();
             SoundsManager.Instance.StartBackgroundSound();
             ResetCameras();
-            var AO = SceneManager.UnloadSceneAsync("SCENE_CARROM");
-            yield return AO;
+            yield return SceneManager.UnloadSceneAsync("SCENE_CARROM");
         }
 
         private void ResetCameras()
