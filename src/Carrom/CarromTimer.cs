@@ -14,10 +14,10 @@ namespace Carrom
         [SerializeField] private bool
           PauseTimer = true;
 
-        private float StartDelayWait = 5f;
+        private float StartDelayWait = GameStartDelay;
         private const float GameStartDelay = 5f;
         private readonly float TurnTime = 30f;
-        private float TurnTimeReminging;
+        private float TurnTimeRemaining;
 
         public static CarromTimer Instance;
         private void Awake()
@@ -31,13 +31,13 @@ namespace Carrom
 
         public float GetTurnTimeRemaining()
         {
-            return TurnTimeReminging;
+            return TurnTimeRemaining;
         }
         public void Init()
         {
             StartDelayWait = GameStartDelay;
             Pause(true);
-            TurnTimeReminging = TurnTime;
+            TurnTimeRemaining = TurnTime;
             StartCoroutine(GameDelay());
             GameStartTime = System.DateTime.Now;
         }
@@ -61,12 +61,12 @@ namespace Carrom
                 return;
 
 
-            TurnTimeReminging -= Time.deltaTime;
-            CarromUI.Instance.UpdateTurnTimer(TurnTimeReminging, TurnTime);
+            TurnTimeRemaining -= Time.deltaTime;
+            CarromUI.Instance.UpdateTurnTimer(TurnTimeRemaining, TurnTime);
 
             // The skip fires at -1, not 0, giving a one second grace after the display reaches
             // zero.
-            if (TurnTimeReminging <= -1 && !PauseTimer)
+            if (TurnTimeRemaining <= -1 && !PauseTimer)
             {
                 CarromUtility.Instance.ShowFaderMessage(CarromUtility.SkippedTurnMessage);
                 CarromManager.Instance.OnTurnSkipped();
@@ -77,7 +77,7 @@ namespace Carrom
                     CarromManager.Instance.LocalPlayerStriker.GetComponent<Striker>().OnTurnSkipped();
                 }
             }
-            else if (TurnTimeReminging <= -1 && PauseTimer)
+            else if (TurnTimeRemaining <= -1 && PauseTimer)
             {
                 CarromUtility.Instance.ShowFaderMessage(CarromUtility.WaitingForOtherPlayerMessage);
             }
@@ -96,7 +96,7 @@ namespace Carrom
         public void UpdateTurn()
         {
             // Each new turn restores the full 30 seconds and unpauses the clock.
-            TurnTimeReminging = TurnTime;
+            TurnTimeRemaining = TurnTime;
             Pause(false);
         }
 
@@ -125,7 +125,7 @@ namespace Carrom
         /// </summary>
         public void SetTurnTimerOnSync(float SyncedTime)
         {
-            TurnTimeReminging = SyncedTime;
+            TurnTimeRemaining = SyncedTime;
         }
 
         public void SyncTimer(int MinuteElapsed, int SecondsElapsed)

@@ -244,21 +244,21 @@ namespace Carrom
             // Direction points from the pointer back to the striker, so pulling down aims up. The
             // 90° offset is needed because the force is applied along local +Y: a straight-down
             // drag gives 90°, a rotation of 0, and a shot upward.
-            float remoteAngle = Mathf.Atan2(Direction.y, Direction.x) * Mathf.Rad2Deg;
+            float aimAngle = Mathf.Atan2(Direction.y, Direction.x) * Mathf.Rad2Deg;
             // Only the owner, or any offline player, rotates directly. Remote copies turn through
             // RPC_ShowRemotePlayerDirection.
             if (photonView.IsMine || !CarromManager.PlayingOnline)
             {
-                transform.localEulerAngles = new Vector3(0, 0, remoteAngle - 90f);
+                transform.localEulerAngles = new Vector3(0, 0, aimAngle - 90f);
             }
             if (CarromManager.PlayingOnline)
             {
-                photonView.RPC("RPC_ShowRemotePlayerDirection", RpcTarget.Others, DistanceDragged, remoteAngle);
+                photonView.RPC("RPC_ShowRemotePlayerDirection", RpcTarget.Others, DistanceDragged, aimAngle);
             }
         }
 
         /// <summary>
-        /// Angle uses the same degree convention as remoteAngle. This only aims; the shot happens
+        /// Angle uses the same degree convention as aimAngle. This only aims; the shot happens
         /// in BotShootStriker.
         /// </summary>
         public void BotSetParameters(float distance, float angle)
@@ -350,7 +350,7 @@ namespace Carrom
 
         private float GetStrikerPower()
         {
-            return Mathf.Clamp(MinStrikerPower + ((MaxStrikerPower - MinStrikerPower) / (1f - 0.25f) * (this.DistanceDragged - 0.25f)), MinStrikerPower, this.MaxStrikerPower);
+            return Mathf.Clamp(MinStrikerPower + ((MaxStrikerPower - MinStrikerPower) / (1f - 0.25f) * (DistanceDragged - 0.25f)), MinStrikerPower, MaxStrikerPower);
         }
 
         private IEnumerator PlayerShot()
@@ -470,9 +470,9 @@ namespace Carrom
                 TogglePowerUI(true);
             }
 
-            Quaternion a = Quaternion.Euler(new Vector3(0, 0, angle - 90f));
+            Quaternion targetRotation = Quaternion.Euler(new Vector3(0, 0, angle - 90f));
             // Moves 15% toward the sent angle per RPC, which smooths the remote aim.
-            transform.rotation = Quaternion.Lerp(transform.rotation, a, 0.15f);
+            transform.rotation = Quaternion.Lerp(transform.rotation, targetRotation, 0.15f);
         }
 
         [PunRPC]
@@ -480,8 +480,8 @@ namespace Carrom
         {
             CarromManager.Instance.OnStrikerShot();
 
-            foreach (var Pucks in CarromManager.Instance.PucksOnBoard)
-                Pucks.StopHighlight();
+            foreach (var puck in CarromManager.Instance.PucksOnBoard)
+                puck.StopHighlight();
 
             TurnHighlights.SetActive(false);
             TogglePowerUI(false);
