@@ -47,15 +47,15 @@ namespace Carrom
         {
             valid = new List<Pucks>();
 
-            foreach (Pucks pucks in CarromManager.Instance.PucksOnBoard)
+            foreach (Pucks puck in CarromManager.Instance.PucksOnBoard)
             {
-                if (pucks.PuckType == puckType && pucks.transform.localPosition.y <= borderY)
+                if (puck.PuckType == puckType && puck.transform.localPosition.y <= borderY)
                 {
-                    valid.Add(pucks);
+                    valid.Add(puck);
                 }
-                else if (pucks.PuckType == E_Piece.Queen)
+                else if (puck.PuckType == E_Piece.Queen)
                 {
-                    QueenPuck = pucks;
+                    QueenPuck = puck;
                 }
             }
         }
@@ -64,20 +64,20 @@ namespace Carrom
         {
             valid = new List<Pucks>();
 
-            foreach (Pucks pucks in CarromManager.Instance.PucksOnBoard)
+            foreach (Pucks puck in CarromManager.Instance.PucksOnBoard)
             {
-                if (pucks.PuckType == puckType && pucks.transform.localPosition.y > borderY)
+                if (puck.PuckType == puckType && puck.transform.localPosition.y > borderY)
                 {
-                    valid.Add(pucks);
+                    valid.Add(puck);
                 }
-                else if (pucks.PuckType == E_Piece.Queen)
+                else if (puck.PuckType == E_Piece.Queen)
                 {
-                    QueenPuck = pucks;
+                    QueenPuck = puck;
                 }
             }
         }
 
-        static (Pucks, float) GetPuckToHit(List<Pucks> validPucks, List<float> validPonts, Pucks queen)
+        static (Pucks, float) GetPuckToHit(List<Pucks> validPucks, List<float> validPoints, Pucks queen)
         {
             // When only one own piece is left and the queen is still on the board, the bot aims
             // for the queen instead.
@@ -110,10 +110,10 @@ namespace Carrom
         static float GetXIntersection(Transform puck, Transform corner)
         {
             // This is the slope of the line through the puck and its target corner.
-            float m = (float)(puck.localPosition.y - corner.localPosition.y) / (float)(puck.transform.localPosition.x - corner.localPosition.x);
+            float m = (puck.localPosition.y - corner.localPosition.y) / (puck.localPosition.x - corner.localPosition.x);
             // Returns the x where the puck–corner line crosses y = 1.65. For example, a puck at
             // (0,0) and a corner at (1,1) give m = 1, so x = 1.65.
-            return (1.65f - puck.transform.localPosition.y) / m + puck.transform.localPosition.x;
+            return (1.65f - puck.localPosition.y) / m + puck.localPosition.x;
         }
 
         static bool HitsAnyPucks(Pucks puck, Transform corner)
@@ -273,7 +273,7 @@ namespace Carrom
             {
                 // The angle points from the aim point toward the striker. Subtracting 180 turns it
                 // into the shot direction.
-                striker.BotSetParameters(Mathf.Lerp(0, power, (float)(eTime / .2f)), angle - 180);
+                striker.BotSetParameters(Mathf.Lerp(0, power, eTime / .2f), angle - 180);
                 eTime += Time.deltaTime;
                 yield return null;
             }
@@ -294,7 +294,7 @@ namespace Carrom
             Vector3 pos = puckToHit.transform.position + (dir.normalized * .125f);
 
             Vector2 diff = (striker.transform.position - pos);
-            return Mathf.Atan2(diff.y, diff.x) * (180 / Mathf.PI);
+            return Mathf.Atan2(diff.y, diff.x) * Mathf.Rad2Deg;
         }
 
         public static (GameObject, float) GetClosestCornerToPuck(Pucks puck)
