@@ -1,6 +1,7 @@
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 using Photon.Pun;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using System;
 using Photon.Realtime;
@@ -82,14 +83,6 @@ namespace Carrom
                 yield break;
             }
 
-            foreach (var _Player in PhotonNetwork.CurrentRoom.Players)
-            {
-                if (!_Player.Value.UserId.Equals(PhotonNetwork.LocalPlayer.UserId))
-                {
-                    Player RemotePlayer = _Player.Value;
-                }
-            }
-
             string CurrentPlayerTurn = RoomProperties[CarromUtility.CURRENT_PLAYER_TURN].ToString();
             // Asks for puck data; SyncPuckData sets SyncedPucks when it arrives, ending the wait
             // loop below.
@@ -102,7 +95,7 @@ namespace Carrom
 
             // The local score is whichever colour this player owns, so the two values swap for the
             // black player.
-            if ((CarromUtility.E_Piece)CarromManager.Instance.LocalPlayerPuckType == CarromUtility.E_Piece.WhitePuck)
+            if (CarromManager.Instance.LocalPlayerPuckType == CarromUtility.E_Piece.WhitePuck)
             {
                 CarromUI.Instance.SetLocalPlayerScore(WhiteScore);
                 CarromUI.Instance.SetRemotePlayerScore(BlackScore);
@@ -149,9 +142,9 @@ namespace Carrom
         /// </summary>
         public void SyncPuckData(string Board, string Finished, string Pocketed)
         {
-            System.Collections.Generic.List<int> BoardIndex = new System.Collections.Generic.List<int>();
-            System.Collections.Generic.List<int> FinishedIndex = new System.Collections.Generic.List<int>();
-            System.Collections.Generic.List<int> PocketedIndex = new System.Collections.Generic.List<int>();
+            List<int> BoardIndex = new List<int>();
+            List<int> FinishedIndex = new List<int>();
+            List<int> PocketedIndex = new List<int>();
 
             if (Board != "")
             {
@@ -161,7 +154,7 @@ namespace Carrom
                     {
                         BoardIndex.Add(Int32.Parse(s));
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
 
                     }
@@ -175,7 +168,7 @@ namespace Carrom
                     {
                         FinishedIndex.Add(Int32.Parse(s));
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
 
                     }
@@ -189,7 +182,7 @@ namespace Carrom
                     {
                         PocketedIndex.Add(Int32.Parse(s));
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
 
                     }
@@ -211,7 +204,7 @@ namespace Carrom
                 if (BoardIndex.Contains(_Pucks.Index))
                 {
                     CarromManager.Instance.PucksOnBoard.Add(_Pucks);
-                    CarromManager.Instance.PucksParent.transform.GetChild(i).GetComponent<Pucks>().OnNewTurn();
+                    _Pucks.OnNewTurn();
                 }
                 else if (FinishedIndex.Contains(_Pucks.Index))
                 {
@@ -228,25 +221,25 @@ namespace Carrom
             SyncedPucks = true;
         }
 
-        void ComputeTimeDifference(int C_Hours, int C_Min, int C_Sec, int S_Hour, int S_Minute, int S_Sec)
+        void ComputeTimeDifference(int CurrentHours, int CurrentMinutes, int CurrentSeconds, int StartHours, int StartMinutes, int StartSeconds)
         {
 
             // Borrows a minute when the start second exceeds the current one; e.g. 10:05:10 from
             // 10:03:50 gives 1 min 20 s.
-            if (S_Sec > C_Sec)
+            if (StartSeconds > CurrentSeconds)
             {
-                C_Min--;
-                C_Sec += 60;
+                CurrentMinutes--;
+                CurrentSeconds += 60;
             }
-            int DeductSeconds = C_Sec - S_Sec;
+            int DeductSeconds = CurrentSeconds - StartSeconds;
 
             // Adds an hour's worth of minutes on wrap; hours themselves are not used, so gaps of
             // an hour or more are lost.
-            if (S_Minute > C_Min)
+            if (StartMinutes > CurrentMinutes)
             {
-                C_Min += 60;
+                CurrentMinutes += 60;
             }
-            int DeductMinutes = C_Min - S_Minute;
+            int DeductMinutes = CurrentMinutes - StartMinutes;
 
             CarromTimer.Instance.SyncTimer(DeductMinutes, DeductSeconds);
         }
