@@ -190,7 +190,7 @@ public class PhotonLobbyManager : MonoBehaviourPunCallbacks
     {
         if (IsPlayerInRoom())
         {
-            MonoBehaviour.print("Failed to leave the room.");
+            print("Failed to leave the room.");
         }
 
     }
@@ -268,7 +268,7 @@ public class PhotonLobbyManager : MonoBehaviourPunCallbacks
         return (PhotonNetwork.CurrentRoom.PlayerCount == PhotonNetwork.CurrentRoom.MaxPlayers);
     }
 
-    /// <summary> Called by Master the to start the game </summary>
+    /// <summary> Called by the master to start the game </summary>
     public virtual void StartGameRoom()
     {
         // Only the master client sends the start RPC, and only while a single scene is loaded, so
@@ -333,7 +333,6 @@ public class PhotonLobbyManager : MonoBehaviourPunCallbacks
         // Clears any custom properties left over from an earlier match.
         SetPlayerCustomProperties();
 
-        Global_MaxPlayers = MaxPlayers;
         // The second argument, 0, is the expected max player count; 0 matches any, so the
         // maxPlayers property filter does the matching.
         if (PhotonNetwork.JoinRandomRoom(GetRoomFilters(MaxPlayers), 0))
@@ -443,8 +442,7 @@ public class PhotonLobbyManager : MonoBehaviourPunCallbacks
     private void LeaveClicked()
     {
         SoundsManager.Instance.PlaySound(SoundsManager.AppSounds.ButtonClick);
-        //Disconnect Player
-        IsPhotonConnected();
+        //Leave the room
         if (PhotonNetwork.InRoom)
         {
             PhotonNetwork.LeaveRoom();
@@ -484,5 +482,5 @@ public class PhotonLobbyManager : MonoBehaviourPunCallbacks
     {
         Global_MaxPlayers = 0;
     }
+    #endregion PrivateActions
 }
-#endregion PrivateActions

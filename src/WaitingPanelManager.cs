@@ -90,7 +90,6 @@ public class WaitingPanelManager : MonoBehaviourPunCallbacks
 
     public override void OnJoinedRoom()
     {
-        bool IsMaster = PhotonNetwork.IsMasterClient;
         UpdatePlayersUI();
     }
 
@@ -103,7 +102,6 @@ public class WaitingPanelManager : MonoBehaviourPunCallbacks
 
     public override void OnPlayerLeftRoom(Player otherPlayer)
     {
-        bool IsMaster = PhotonNetwork.IsMasterClient;
         UpdatePlayersUI();
     }
 
@@ -120,7 +118,7 @@ public class WaitingPanelManager : MonoBehaviourPunCallbacks
         SetPlayerData(PhotonNetwork.LocalPlayer,0);
 
         //Now Filling the rest
-        //First we restet the unused panels (whether there is a player there or not)
+        //First we reset the unused panels (whether there is a player there or not)
         for (int i = 1; i < PlayerPanels.Length; i++)
         {
             ResetPanelData(i);
@@ -150,7 +148,7 @@ public class WaitingPanelManager : MonoBehaviourPunCallbacks
         SetPlayerData(PhotonNetwork.LocalPlayer, 0);
 
         //Now Filling the rest
-        //First we restet the unused panels (whether there is a player there or not)
+        //First we reset the unused panels (whether there is a player there or not)
         for (int i = 1; i < PlayerPanels.Length; i++)
         {
             ResetPanelData(i);
