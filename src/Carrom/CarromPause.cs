@@ -31,7 +31,7 @@ namespace Carrom
 
 
         [Space(10)]
-        [Header("VIBRATION REFRENCES")]
+        [Header("VIBRATION REFERENCES")]
         [SerializeField] [Space(5)] private Button Vibrations;
         [SerializeField] private TextMeshProUGUI VibrationStatus;
         [SerializeField] private Image VibrationButtonSprite;

@@ -1,4 +1,3 @@
-using Carrom;
 using ExitGames.Client.Photon;
 using Photon.Pun;
 using Photon.Realtime;
@@ -141,10 +140,7 @@ namespace Carrom
             }
             else
             {
-                ///Problem:-
-                ///We need the canvas to be setup correctly for the selected gameplay, 
-                ///but it needs to work based on the game mode selected
-                ///So, both scenarios need to be checked
+                // The canvas is set up for the selected mode: only local play rearranges it.
                 if (CarromManager.SelectedGameMode == EGameType.PlayLocal)
                 {
                     // Local play re-parents both data panels under side-specific panels; the scale
@@ -157,9 +153,9 @@ namespace Carrom
                     PlayLocal_LocalPanel.SetActive(true);
                     PlayLocal_RemotePanel.SetActive(true);
                 }
-                ///.......................................................................
-                ///Rest of the code handles common UI setup.
-                ///......................................................................
+                //.......................................................................
+                //Rest of the code handles common UI setup.
+                //......................................................................
                 LocalPlayerName.text = CarromManager.Instance.LocalPlayer.NickName;
                 RemotePlayerName.text = CarromManager.Instance.RemotePlayer.NickName;
 

@@ -10,7 +10,7 @@ namespace Carrom
     /// </summary>
     public class Pucks : MonoBehaviour, IPunObservable
     {
-        [Header("____REFRENCES____")]
+        [Header("____REFERENCES____")]
         [SerializeField] private Material _Material;
         [SerializeField] private GameObject Highlight;
         [SerializeField] private Rigidbody _Rigidbody;
@@ -222,7 +222,7 @@ namespace Carrom
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
 
             }
@@ -307,7 +307,7 @@ namespace Carrom
             // Write and read order must match: position first, then velocity.
             if (stream.IsWriting)
             {
-                stream.SendNext((Vector3)this.transform.position);
+                stream.SendNext(this.transform.position);
                 stream.SendNext(_Rigidbody.velocity);
             }
             else

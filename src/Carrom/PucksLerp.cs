@@ -37,7 +37,7 @@ namespace Carrom
         private AnimationCurve LerpCurve = null;
         //---------------------------------
         [SerializeField]
-        [Header("___SPAWING VARIABLES___")]
+        [Header("___SPAWNING VARIABLES___")]
         GameObject SpawnParent = null;
         [SerializeField]
         GameObject PrefabToSpawn = null;

@@ -14,7 +14,7 @@ namespace Carrom
         /// <summary>
         /// One flag per collider: 1 marks a spot already handed out this turn.
         /// </summary>
-        List<int> HashMap = new List<int>();
+        List<int> SpotsGivenOut = new List<int>();
         //-------------------------------------------
         void Awake()
         {
@@ -26,7 +26,7 @@ namespace Carrom
             // Flags are built in Start, so FindValidPositions must not run before it.
             for (int i = 0; i < Colliders.Length; i++)
             {
-                HashMap.Add(0);
+                SpotsGivenOut.Add(0);
             }
         }
         /// <summary>
@@ -41,11 +41,11 @@ namespace Carrom
             int Idx = 0;
             foreach (CollisionCheckers pos in Colliders)
             {
-                if (pos.CollidingPucks.Count == 0 && HashMap[Idx] == 0)
+                if (pos.CollidingPucks.Count == 0 && SpotsGivenOut[Idx] == 0)
                 {
                     positions.Add(pos.gameObject.transform.position);
                     PucksCount--;
-                    HashMap[Idx] = 1;
+                    SpotsGivenOut[Idx] = 1;
                 }
                 // Checked before Idx++, so the flag index stays in step with the colliders.
                 if (PucksCount <= 0)
@@ -63,7 +63,7 @@ namespace Carrom
         {
             for (int i = 0; i < Colliders.Length; i++)
             {
-                HashMap[i] = 0;
+                SpotsGivenOut[i] = 0;
             }
         }
     }
