@@ -31,7 +31,7 @@ namespace Carrom
             StartCoroutine(_FadeIn(0.5f));
         }
 
-        private IEnumerator _FadeOut(float FadeInDuration)
+        private IEnumerator _FadeOut(float FadeDuration)
         {
             // Holds the current alpha for 1 s before changing it. FadeOut then takes 1 s and
             // FadeIn takes 0.5 s.
@@ -39,23 +39,23 @@ namespace Carrom
 
             float time = 0;
             float Alpha = canvasGroup.alpha;
-            while (time < FadeInDuration)
+            while (time < FadeDuration)
             {
-                canvasGroup.alpha = Mathf.Lerp(Alpha, 0f, time / FadeInDuration);
+                canvasGroup.alpha = Mathf.Lerp(Alpha, 0f, time / FadeDuration);
                 time += Time.deltaTime;
                 yield return null;
             }
             canvasGroup.alpha = 0f;
         }
-        private IEnumerator _FadeIn(float FadeInDuration)
+        private IEnumerator _FadeIn(float FadeDuration)
         {
             yield return new WaitForSeconds(1f);
 
             float time = 0;
             float Alpha = canvasGroup.alpha;
-            while (time < FadeInDuration)
+            while (time < FadeDuration)
             {
-                canvasGroup.alpha = Mathf.Lerp(Alpha, 1f, time / FadeInDuration);
+                canvasGroup.alpha = Mathf.Lerp(Alpha, 1f, time / FadeDuration);
                 time += Time.deltaTime;
                 yield return null;
             }
